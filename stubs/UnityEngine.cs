@@ -1,4 +1,4 @@
-// 替身：Unity 引擎（UnityEngine）。不重建引擎，只有脚本调用的成员；Application.RunFrame() 跑一帧，是 Unity 没有的唯一成员。
+// 替身：Unity 引擎（UnityEngine）。不重建引擎，只有脚本调用的成员；Unity 没有的只有 Application.RunFrame()（跑一帧）和 Resources.Register（宿主登记预制体）。
 using System;
 using System.Collections;
 using System.Collections.Generic;
