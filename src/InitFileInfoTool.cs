@@ -76,7 +76,7 @@ public class InitFileInfoTool
 			}
 		}
 		else {
-			Finish();		
+			Debug.LogError(err.Message);
 		}
     }
 

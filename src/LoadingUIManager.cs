@@ -173,8 +173,9 @@ public class LoadingUIManager : MonoBehaviour
 				}
 			}
         }
-        else
+        else if (beginLoad)
         {
+            beginLoad = false;
 			if(this!=null) 
 				StartCoroutine(delayStart());
         }

@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using UnityEngine;
 
-//资源管理：服务器、缓存（persistentDataPath）、包内（streamingAssetsPath）三份版本列表；下载和回调都在 Update 里
+//资源管理：服务器、缓存（persistentDataPath）、包内（streamingAssetsPath）三份版本列表；下载和回调都在 Update 里；md5 和列表不符的文件不进缓存
 public class ResmgrNative
 {
     public class TaskState
@@ -139,6 +140,10 @@ public class ResmgrNative
     void Finish(Task task)
     {
         Exception err = task.www.error == null ? null : new Exception(task.url + ": " + task.www.error);
+        if (err == null && Convert.ToHexStringLower(MD5.HashData(task.www.bytes)) != task.res.md5.ToLower())
+        {
+            err = new Exception(task.url + ": md5 与版本列表不符");
+        }
         if (err == null)
         {
             string file = Path.Combine(Application.persistentDataPath, task.res.path);

@@ -110,7 +110,12 @@ public class LoadingTests : IDisposable
     public void NextUrlTakenAfterFailingOne()
     {
         Put(server, "common/a.txt", "a1");
-        Start(Url(Path.Combine(dir, "none")), Url(server));
+        //这个镜像的两个文件和它的列表对不上：只换一次地址
+        string bad = Path.Combine(dir, "bad");
+        Put(bad, "common/a.txt", "old");
+        Put(bad, "common/b.txt", "old");
+        File.WriteAllText(Path.Combine(bad, "common.ver"), "1  common/a.txt\n1  common/b.txt\n");
+        Start(Url(Path.Combine(dir, "none")), Url(bad), Url(server));
         RunUntil(() => State() == "Checking local resources...");
         Assert.Equal("a1", File.ReadAllText(Path.Combine(cache, "common/a.txt")));
     }
