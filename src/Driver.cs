@@ -66,7 +66,7 @@ public class Driver : MonoBehaviour
 			Assembly assembly= Assembly.Load(bytes);	
 			if (assembly.GetType("GameData") != null )
 			{
-				base.gameObject.AddComponent(assembly.GetType("GameData"));
+				gameObject.AddComponent(assembly.GetType("GameData"));
 			}
 		});
 		
